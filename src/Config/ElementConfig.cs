@@ -184,8 +184,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Config
         /// </summary>
         public CalcType GetCalcType()
         {
-            // An element whose CalcType equals SeriesOrSnapshot inherits its parent's value.
-            return (CalcType)GetIntProperty(nameof(CalcType), (int)CalcType.SeriesOrSnapshot);
+            // An element whose CalcType is None, the unset value, inherits its parent's value.
+            return (CalcType)GetIntProperty(nameof(CalcType), (int)CalcType.None);
         }
 
         /// <summary>

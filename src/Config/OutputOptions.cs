@@ -1,4 +1,4 @@
-using MigraDoc.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel;
 using System.Xml;
 
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Config

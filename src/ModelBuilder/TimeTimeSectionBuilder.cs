@@ -246,7 +246,7 @@ public class TimeTimeSectionBuilder : SectionBuilder
                 rowTotal?.Count(cnlData);
                 break;
 
-            case CalcType.DiffCur:
+            case CalcType.Diff:
             case CalcType.DiffNext:
                 // A difference needs both points to be present and both statuses to be positive.
                 // Otherwise the cell gets CnlData.Empty.

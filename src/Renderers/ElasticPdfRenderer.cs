@@ -1,14 +1,14 @@
-using MigraDoc.DocumentObjectModel;
-using MigraDoc.DocumentObjectModel.Tables;
-using MigraDoc.Rendering;
-using PdfSharp.Fonts;
+using MigraDocCore.DocumentObjectModel;
+using MigraDocCore.DocumentObjectModel.Tables;
+using MigraDocCore.Rendering;
+using PdfSharpCore.Fonts;
 using Scada.Lang;
 using Scada.Web.Plugins.PlgElasticReport.Builder.Config;
 using Scada.Web.Plugins.PlgElasticReport.Builder.Model;
 using Column = Scada.Web.Plugins.PlgElasticReport.Builder.Model.Column;
-using Document = MigraDoc.DocumentObjectModel.Document;
+using Document = MigraDocCore.DocumentObjectModel.Document;
 using Row = Scada.Web.Plugins.PlgElasticReport.Builder.Model.Row;
-using Table = MigraDoc.DocumentObjectModel.Tables.Table;
+using Table = MigraDocCore.DocumentObjectModel.Tables.Table;
 
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
 {
@@ -57,7 +57,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
             }
         }
 
-        private static void SetStyles(Document migraDocument, MigraDoc.DocumentObjectModel.Section migraSection,
+        private static void SetStyles(Document migraDocument, MigraDocCore.DocumentObjectModel.Section migraSection,
             OutputOptions options)
         {
             // This runs after the templates load, so footer centring always wins over any template
@@ -71,7 +71,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
         /// With odd and even footers enabled, the even-page footer needs its own copy of the page
         /// field, otherwise even pages would show no number.
         /// </summary>
-        private static void AppendPageNumbers(MigraDoc.DocumentObjectModel.Section migraSection)
+        private static void AppendPageNumbers(MigraDocCore.DocumentObjectModel.Section migraSection)
         {
             Paragraph paragraph = new Paragraph();
             paragraph.AddPageField();
@@ -81,7 +81,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
             migraSection.Footers.EvenPage.Add(paragraph.Clone());
         }
 
-        private void AppendHeading(MigraDoc.DocumentObjectModel.Section migraSection, string heading, string info)
+        private void AppendHeading(MigraDocCore.DocumentObjectModel.Section migraSection, string heading, string info)
         {
             if (!string.IsNullOrEmpty(heading))
             {
@@ -96,7 +96,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
             }
         }
 
-        private void AppendSection(MigraDoc.DocumentObjectModel.Section migraSection, Model.Section sectionModel)
+        private void AppendSection(MigraDocCore.DocumentObjectModel.Section migraSection, Model.Section sectionModel)
         {
             // Unlike HTML, the PDF output honours page breaks between sections.
             if (sectionModel.Options.PrependPageBreak)
@@ -112,13 +112,13 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
             AppendTable(migraSection, sectionModel.Table);
         }
 
-        private void AppendSubheading(MigraDoc.DocumentObjectModel.Section migraSection, string subheading)
+        private void AppendSubheading(MigraDocCore.DocumentObjectModel.Section migraSection, string subheading)
         {
             Paragraph paragraph = migraSection.AddParagraph(subheading);
             styleManager.SetStyle(paragraph, "row-subheading");
         }
 
-        private void AppendTable(MigraDoc.DocumentObjectModel.Section migraSection, Model.Table tableModel)
+        private void AppendTable(MigraDocCore.DocumentObjectModel.Section migraSection, Model.Table tableModel)
         {
             Table migraTable = new Table();
             migraTable.Borders.Visible = tableModel.Border;
