@@ -53,7 +53,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         private void AddTableHeader()
         {
             // the table columns
-            tableModel.Columns.Add(new Column { Style = "col-name" });
+            if (sectionOptions.RowHeadersVisible)
+                tableModel.Columns.Add(new Column { Style = "col-name" });
 
             // the header cell in corner of the table
             Cell cornerCell = sectionOptions.RowHeadersVisible ? new Cell { Style = "cell-col-hdr" } : null;
@@ -328,6 +329,15 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             if (sectionOptions.ColumnHeadersVisible)
             {
                 AddTableHeader();
+            }
+            else
+            {
+                // A hidden header still leaves the table its columns, which the PDF table needs.
+                if (sectionOptions.RowHeadersVisible)
+                    tableModel.Columns.Add(new Column { Style = "col-name" });
+
+                foreach (ColumnConfig columnConfig in columnConfigs)
+                    tableModel.Columns.Add(new Column { Style = columnConfig.GetColumnStyle("col-default") });
             }
 
             // calculate the working time period based on the section options
