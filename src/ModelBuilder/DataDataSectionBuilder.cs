@@ -241,7 +241,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             int trendIndex = cellTag.TrendIndex;
             CnlData cnlData = CnlData.Empty;
 
-            switch (cellConfig.CalcType)
+            // A cell without its own calculation type takes its row's or group's.
+            switch (cellConfig.GetCalcType())
             {
                 case CalcType.FirstVal:
                     // A negative trend index means the cell has no channel reading. The cell then

@@ -194,8 +194,10 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         private void SetCellData(Cell cell, ColumnConfig columnConfig, Position position)
         {
             ElementTag elementTag = (ElementTag)columnConfig.Tag;
+            // A column without its own calculation type takes its group's.
+            CalcType calcType = columnConfig.GetCalcType();
 
-            switch (columnConfig.CalcType)
+            switch (calcType)
             {
                 case CalcType.Val:
                 case CalcType.Diff:
@@ -210,7 +212,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                         // Diff looks back: the value at this row minus the value at the previous
                         // position. It stays empty on the first row, where PrevIndex is -1.
                         // Example: 120.5 at the previous row and 130.0 here gives 9.5.
-                        if (columnConfig.CalcType == CalcType.Diff)
+                        if (calcType == CalcType.Diff)
                         {
                             if (position.PrevIndex >= 0)
                             {
@@ -221,7 +223,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                                     cnlData = new CnlData(curData.Val - prevData.Val);
                             }
                         }
-                        else if (columnConfig.CalcType == CalcType.DiffNext)
+                        else if (calcType == CalcType.DiffNext)
                         {
 
                             // DiffNext looks ahead: the value at the next position minus this one.

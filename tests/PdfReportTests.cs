@@ -1,0 +1,60 @@
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.Content;
+using PdfSharpCore.Pdf.Content.Objects;
+using PdfSharpCore.Pdf.IO;
+using Scada;
+using Scada.Report;
+using static ElasticReport.Tests.TestReport;
+
+namespace ElasticReport.Tests
+{
+    /// <summary>
+    /// Tests the PDF report.
+    /// </summary>
+    public class PdfReportTests
+    {
+        private static readonly string TwoSections = TimeData("<TimeDetailing>Hour</TimeDetailing>",
+            "<Column name=\"T\" cnlNum=\"101\" calcType=\"Val\" calcAvg=\"true\" />") +
+            "<Section type=\"TimeTime\"><SectionOptions><PrependPageBreak>true</PrependPageBreak></SectionOptions>" +
+            "<DataOptions><ColumnStep>06:00:00</ColumnStep><RowStep>Day</RowStep></DataOptions>" +
+            "<Table cnlNum=\"102\" calcType=\"Val\" /></Section>";
+
+        /// <summary>
+        /// Gets the strings that the content of the page shows.
+        /// </summary>
+        private static IEnumerable<string> Strings(CObject content) => content switch
+        {
+            CString s => [s.Value],
+            CSequence sequence => Enumerable.Range(0, sequence.Count).SelectMany(i => Strings(sequence[i])),
+            COperator op => Strings(op.Operands),
+            _ => []
+        };
+
+        [Fact]
+        public void PdfReportHoldsPagesAndValues()
+        {
+            byte[] pdf = Generate(Config(TwoSections, documentOptions: "<Heading>PDF report</Heading>" +
+                "<HeadingVisible>true</HeadingVisible>"), DefaultData, OutputFormat.Pdf, 12);
+            using PdfDocument document = PdfReader.Open(new MemoryStream(pdf), PdfDocumentOpenMode.Import);
+            List<string> page1 = Strings(ContentReader.ReadContent(document.Pages[0])).ToList();
+            List<string> page2 = Strings(ContentReader.ReadContent(document.Pages[1])).ToList();
+
+            // the hourly table and the TimeTime section fit each on its own page
+            Assert.Equal(2, document.PageCount);
+            Assert.Equal(["PDF", "report"], page1[1..3]);
+            Assert.Equal(["Average", "16.00"], page1[^2..]);
+            Assert.Equal("1", page1[0]);
+            Assert.Contains("130.00", page2);
+            Assert.Equal("2", page2[0]);
+        }
+
+        [Fact]
+        public void MissingStyleSheetIsReported()
+        {
+            ScadaException ex = Assert.Throws<ScadaException>(() => Generate(
+                Config(TwoSections, outputOptions: "<StyleSheet>Missing</StyleSheet>"), DefaultData, OutputFormat.Pdf));
+
+            Assert.StartsWith("Error loading PDF styles: File ", ex.Message);
+        }
+    }
+}
