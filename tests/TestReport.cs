@@ -68,9 +68,8 @@ namespace ElasticReport.Tests
         /// <summary>
         /// Writes the storage folder and creates the host's report context over it.
         /// </summary>
-        public static ReportContext CreateContext(string config, string data, string cssPath = "")
+        private static ReportContext CreateContext(string dir, string config, string data, string cssPath)
         {
-            string dir = Directory.CreateTempSubdirectory("elastic-report-").FullName;
             Directory.CreateDirectory(Path.Combine(dir, "View"));
             File.WriteAllText(Path.Combine(dir, "View", "Test.xml"), config);
             File.WriteAllText(Path.Combine(dir, "Cnl.csv"), "CnlNum,Name\n101,Temperature\n102,Counter\n103,Level\n");
@@ -106,9 +105,18 @@ namespace ElasticReport.Tests
                 }
             };
 
-            using MemoryStream stream = new();
-            new ElasticReportBuilder(CreateContext(config, data, cssPath)).Generate(args, stream);
-            return stream.ToArray();
+            string dir = Directory.CreateTempSubdirectory("elastic-report-").FullName;
+
+            try
+            {
+                using MemoryStream stream = new();
+                new ElasticReportBuilder(CreateContext(dir, config, data, cssPath)).Generate(args, stream);
+                return stream.ToArray();
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
         }
 
         /// <summary>
