@@ -49,6 +49,19 @@ namespace ElasticReport.Tests
         }
 
         [Fact]
+        public void TableWithoutHeadersKeepsItsColumns()
+        {
+            string config = Config("<Section type=\"DataData\"><Table><Column /><Column />" +
+                "<Row cnlNum=\"101\"><Cell calcType=\"FirstVal\" /><Cell calcType=\"LastVal\" /></Row></Table></Section>");
+            using PdfDocument document = PdfReader.Open(new MemoryStream(Generate(config, DefaultData, OutputFormat.Pdf)),
+                PdfDocumentOpenMode.Import);
+
+            Assert.Equal(["1", "10.00", "34.00"], Strings(ContentReader.ReadContent(document.Pages[0])));
+            Assert.Equal(2, Html(config).Split("<col class=\"col-default\">").Length - 1);
+            Assert.DoesNotContain("col-name", Html(config));
+        }
+
+        [Fact]
         public void MissingStyleSheetIsReported()
         {
             ScadaException ex = Assert.Throws<ScadaException>(() => Generate(
