@@ -52,10 +52,6 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         /// </summary>
         private void AddTableHeader()
         {
-            // the table columns
-            if (sectionOptions.RowHeadersVisible)
-                tableModel.Columns.Add(new Column { Style = "col-name" });
-
             // the header cell in corner of the table
             Cell cornerCell = sectionOptions.RowHeadersVisible ? new Cell { Style = "cell-col-hdr" } : null;
 
@@ -326,6 +322,10 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
 
             tableModel = sectionModel.Table;
 
+            // the column of row headers
+            if (sectionOptions.RowHeadersVisible)
+                tableModel.Columns.Add(new Column { Style = "col-name" });
+
             // add the table header
             if (sectionOptions.ColumnHeadersVisible)
             {
@@ -334,9 +334,6 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             else
             {
                 // A hidden header still leaves the table its columns, which the PDF table needs.
-                if (sectionOptions.RowHeadersVisible)
-                    tableModel.Columns.Add(new Column { Style = "col-name" });
-
                 foreach (ColumnConfig columnConfig in columnConfigs)
                     tableModel.Columns.Add(new Column { Style = columnConfig.GetColumnStyle("col-default") });
             }
