@@ -1,5 +1,7 @@
+using System.Globalization;
 using ClosedXML.Excel;
 using Scada.Report;
+using Scada.Web.Plugins.PlgElasticReport.Builder.Renderers;
 using static ElasticReport.Tests.TestReport;
 
 namespace ElasticReport.Tests
@@ -28,6 +30,35 @@ namespace ElasticReport.Tests
             Assert.Equal(800.0, sheet.Cell("B8").GetDouble());
             Assert.Equal(["Sheet 1", "Sheet 2"], workbook.Worksheets.Select(s => s.Name));
             Assert.Equal(34.0, workbook.Worksheet(2).Cell("A1").GetDouble());
+        }
+
+        [Fact]
+        public void StyleSheetExtendsRepeatedStylesWhateverTheCulture()
+        {
+            string fileName = Path.GetTempFileName();
+            CultureInfo culture = CultureInfo.CurrentCulture;
+
+            try
+            {
+                File.WriteAllText(fileName, "<ExcelStyles><Styles>" +
+                    "<Style><Name>cell-data</Name><Font><Size>10.5</Size><Italic>true</Italic></Font></Style>" +
+                    "<Style><Name>cell-data</Name><Font><Bold>true</Bold></Font></Style></Styles></ExcelStyles>");
+                CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("ru-RU");
+                ExcelStyleManager styleManager = new();
+                styleManager.Load(fileName);
+                using XLWorkbook workbook = new();
+                IXLCell cell = workbook.AddWorksheet().Cell("A1");
+                styleManager.SetStyle(cell, "cell-data");
+
+                Assert.Equal(10.5, cell.Style.Font.FontSize);
+                Assert.True(cell.Style.Font.Italic);
+                Assert.True(cell.Style.Font.Bold);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                File.Delete(fileName);
+            }
         }
     }
 }

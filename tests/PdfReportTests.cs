@@ -1,9 +1,11 @@
+using MigraDocCore.DocumentObjectModel;
 using PdfSharpCore.Pdf;
 using PdfSharpCore.Pdf.Content;
 using PdfSharpCore.Pdf.Content.Objects;
 using PdfSharpCore.Pdf.IO;
 using Scada;
 using Scada.Report;
+using Scada.Web.Plugins.PlgElasticReport.Builder.Renderers;
 using static ElasticReport.Tests.TestReport;
 
 namespace ElasticReport.Tests
@@ -68,6 +70,30 @@ namespace ElasticReport.Tests
                 Config(TwoSections, outputOptions: "<StyleSheet>Missing</StyleSheet>"), DefaultData, OutputFormat.Pdf));
 
             Assert.StartsWith("Error loading PDF styles: File ", ex.Message);
+        }
+
+        [Fact]
+        public void DerivedStyleKeepsItsOwnShading()
+        {
+            string fileName = Path.GetTempFileName();
+
+            try
+            {
+                File.WriteAllText(fileName, "<PdfStyles><Styles>" +
+                    "<Style><Name>row-header</Name><ParagraphFormat><Shading>0xFF00C000</Shading></ParagraphFormat></Style>" +
+                    "<Style><Name>row-total</Name><BaseStyle>row-header</BaseStyle>" +
+                    "<ParagraphFormat><Shading>0xFF0000FF</Shading></ParagraphFormat></Style>" +
+                    "<Style><Name>row-group</Name><BaseStyle>row-header</BaseStyle></Style></Styles></PdfStyles>");
+                Document document = new();
+                new PdfStyleManager().Load(fileName, document);
+
+                Assert.Equal(0xFF0000FFu, document.Styles["row-total"].ParagraphFormat.Shading.Color.Argb);
+                Assert.Equal(0xFF00C000u, document.Styles["row-group"].ParagraphFormat.Shading.Color.Argb);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
         }
     }
 }

@@ -39,21 +39,21 @@ public class ExcelStyleManager
             var fontNode = xmlNode.SelectSingleNode("Font");
             if (fontNode != null)
             {
-                Font = new FontSyle();
+                Font ??= new FontSyle();
                 Font.Load(fontNode);
             }
             
             var alignmentNode = xmlNode.SelectSingleNode("Alignment");
             if (alignmentNode != null)
             {
-                Alignment = new AlignmentStyle();
+                Alignment ??= new AlignmentStyle();
                 Alignment.Load(alignmentNode);
             }
             
             var fillNode = xmlNode.SelectSingleNode("Fill");
             if (fillNode != null)
             {
-                Fill = new FillStyle();
+                Fill ??= new FillStyle();
                 Fill.Load(fillNode);
             }
         }
@@ -101,8 +101,8 @@ public class ExcelStyleManager
     }
 
     /// <summary>
-    /// Font settings where null means "inherit or leave as is"; Load parses Size and Bold with the
-    /// current culture and throws on bad text.
+    /// Font settings where null means "inherit or leave as is"; Load parses Size invariantly, like
+    /// the widths and heights, and throws on bad text.
     /// </summary>
     private class FontSyle
     {
@@ -121,7 +121,7 @@ public class ExcelStyleManager
             
             var size = ScadaUtils.GetChildAsString(xmlNode, "Size");
             if (!string.IsNullOrEmpty(size))
-                Size = double.Parse(size);
+                Size = double.Parse(size, System.Globalization.CultureInfo.InvariantCulture);
             
             var color = ScadaUtils.GetChildAsString(xmlNode, "Color");
             if (!string.IsNullOrEmpty(color))

@@ -190,9 +190,9 @@ public class PdfStyleManager
                         if (!string.IsNullOrEmpty(style.BaseStyle) &&
                             styleDict.TryGetValue(style.BaseStyle, out Style baseStyle))
                         {
-                            // An empty base shading leaves the style's own shading as it is, but a
-                            // non-empty base shading overwrites it.
-                            if (baseStyle.ParagraphFormat.Shading.Color != Color.Empty)
+                            // The base shading fills only a style without a shading of its own.
+                            if (style.ParagraphFormat.Shading.Color == Color.Empty &&
+                                baseStyle.ParagraphFormat.Shading.Color != Color.Empty)
                                 style.ParagraphFormat.Shading.Color = baseStyle.ParagraphFormat.Shading.Color;
                         }
                     }
