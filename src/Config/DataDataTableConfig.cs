@@ -37,7 +37,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Config
         /// Gets a value indicating whether the column groups are present.
         /// </summary>
         public bool ColumnGroupsPresent =>
-            ColumnGroups.Count != 1 || !string.IsNullOrEmpty(ColumnGroups[0].Name);
+            ColumnGroups.Count > 1 || ColumnGroups.Count == 1 && !string.IsNullOrEmpty(ColumnGroups[0].Name);
 
         /// <summary>
         /// Gets the child elements.
