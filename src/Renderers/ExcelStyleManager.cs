@@ -18,7 +18,7 @@ public class ExcelStyleManager
     {
         public string Name { get; set; }
         public string BaseStyle { get; set; }
-        public FontSyle Font { get; set; }
+        public FontStyle Font { get; set; }
         public AlignmentStyle Alignment { get; set; }
         public FillStyle Fill { get; set; }
         
@@ -39,7 +39,7 @@ public class ExcelStyleManager
             var fontNode = xmlNode.SelectSingleNode("Font");
             if (fontNode != null)
             {
-                Font ??= new FontSyle();
+                Font ??= new FontStyle();
                 Font.Load(fontNode);
             }
             
@@ -71,7 +71,7 @@ public class ExcelStyleManager
             {
                 // Creates the part on demand so a style with no Font of its own can still inherit
                 // one from a base.
-                Font ??= new FontSyle();
+                Font ??= new FontStyle();
                 Font.Merge(otherStyle.Font);
             }
 
@@ -104,7 +104,7 @@ public class ExcelStyleManager
     /// Font settings where null means "inherit or leave as is"; Load parses Size invariantly, like
     /// the widths and heights, and throws on bad text.
     /// </summary>
-    private class FontSyle
+    private class FontStyle
     {
         public string Name { get; set; }
         public double? Size { get; set; }
@@ -144,7 +144,7 @@ public class ExcelStyleManager
         /// First non-null value wins: values already set, from the style itself or an earlier base,
         /// are kept.
         /// </summary>
-        public void Merge(FontSyle otherStyle)
+        public void Merge(FontStyle otherStyle)
         {
             if (otherStyle == null)
                 return;
@@ -287,7 +287,7 @@ public class ExcelStyleManager
                         if (string.IsNullOrEmpty(value))
                             columnWidths[style] = -1;
                         else
-                            columnWidths[style] = double.Parse(value!, System.Globalization.CultureInfo.InvariantCulture);
+                            columnWidths[style] = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -307,7 +307,7 @@ public class ExcelStyleManager
                         if (string.IsNullOrEmpty(value))
                             rowHeights[style] = -1;
                         else
-                            rowHeights[style] = double.Parse(value!, System.Globalization.CultureInfo.InvariantCulture);
+                            rowHeights[style] = double.Parse(value, System.Globalization.CultureInfo.InvariantCulture);
                     }
                 }
             }
