@@ -23,7 +23,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         public DocumentBuilder(IReportContext reportContext)
         {
             this.reportContext = reportContext ?? throw new ArgumentNullException(nameof(reportContext));
-            dict = Locale.GetDictionary("Scada.Web.Plugins.PlgElasticReport.Builder");
+            dict = Locale.GetDictionary(BuilderUtils.DictionaryKey);
             // Stays DateTime.MinValue until Build runs; each Build call overwrites it with the
             // current UTC time.
             GenerateTime = DateTime.MinValue;

@@ -29,7 +29,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
         public ElasticHtmlRenderer(string cssPath)
         {
             this.cssPath = cssPath;
-            dict = Locale.GetDictionary("Scada.Web.Plugins.PlgElasticReport.Builder");
+            dict = Locale.GetDictionary(BuilderUtils.DictionaryKey);
         }
 
         /// <summary>

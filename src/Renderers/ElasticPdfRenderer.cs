@@ -38,7 +38,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
         {
             this.templateDir = templateDir ?? throw new ArgumentNullException(nameof(templateDir));
             styleManager = new PdfStyleManager();
-            dict = Locale.GetDictionary("Scada.Web.Plugins.PlgElasticReport.Builder");
+            dict = Locale.GetDictionary(BuilderUtils.DictionaryKey);
         }
 
         /// <summary>
@@ -62,7 +62,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
         {
             // This runs after the templates load, so footer centring always wins over any template
             // setting.
-            migraDocument.Styles["Footer"]!.ParagraphFormat!.Alignment = ParagraphAlignment.Center;
+            migraDocument.Styles[StyleNames.Footer].ParagraphFormat.Alignment = ParagraphAlignment.Center;
             migraSection.PageSetup.PageFormat = options.PageFormat;
             migraSection.PageSetup.Orientation = options.Orientation;
         }
