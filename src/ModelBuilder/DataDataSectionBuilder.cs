@@ -53,14 +53,14 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         private void AddTableHeader()
         {
             // the header cell in corner of the table
-            Cell cornerCell = sectionOptions.RowHeadersVisible ? new Cell { Style = "cell-col-hdr" } : null;
+            Cell cornerCell = sectionOptions.RowHeadersVisible ? new Cell { Style = ElemStyle.ColumnHeaderCell } : null;
 
             // the table header
             if (tableConfig.ColumnGroupsPresent)
             {
                 // rows of the two-level header
-                Row rowGroupHeader = new() { Style = "row-header", IsHeader = true };
-                Row rowHeader = new() { Style = "row-header", IsHeader = true };
+                Row rowGroupHeader = new() { Style = ElemStyle.HeaderRow, IsHeader = true };
+                Row rowHeader = new() { Style = ElemStyle.HeaderRow, IsHeader = true };
                 tableModel.Rows.Add(rowGroupHeader);
                 tableModel.Rows.Add(rowHeader);
 
@@ -79,7 +79,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             else
             {
                 // row of the one-level header
-                Row rowHeader = new() { Style = "row-header", IsHeader = true };
+                Row rowHeader = new() { Style = ElemStyle.HeaderRow, IsHeader = true };
                 tableModel.Rows.Add(rowHeader);
 
                 // add corner header
@@ -99,14 +99,14 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             // add the row of group name
             if (!string.IsNullOrEmpty(rowGroupConfig.Name))
             {
-                Row rowGroup = new() { Style = "row-group" };
+                Row rowGroup = new() { Style = ElemStyle.GroupRow };
                 tableModel.Rows.Add(rowGroup);
 
                 rowGroup.Cells.Add(new Cell
                 {
                     Text = CalculateVars(rowGroupConfig.Name, rowGroupConfig),
                     ColSpan = columnConfigs.Length + (sectionOptions.RowHeadersVisible == true ? 1 : 0),
-                    Style = "cell-group"
+                    Style = ElemStyle.GroupCell
                 });
             }
 
@@ -149,7 +149,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         private void AddDataRow(RowConfig rowConfig)
         {
             // the row
-            Row row = new() { Style = rowConfig.GetRowStyle("row-default") };
+            Row row = new() { Style = rowConfig.GetRowStyle(ElemStyle.DefaultRow) };
             tableModel.Rows.Add(row);
 
             // row header
@@ -158,7 +158,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 row.Cells.Add(new Cell
                 {
                     Text = CalculateVars(rowConfig.Name, rowConfig),
-                    Style = "cell-row-hdr"
+                    Style = ElemStyle.RowHeaderCell
                 });
             }
 
@@ -181,7 +181,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
 
                     Cell cell = new()
                     {
-                        Style = cellConfig.GetCellStyle("cell-data"),
+                        Style = cellConfig.GetCellStyle(ElemStyle.DataCell),
                         ColSpan = i == cellCount - 1 ? colCount - i : 1
                     };
                     j = i + cell.ColSpan;
@@ -198,7 +198,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 // need to add at least one cell to define row height spanning all columns
                 row.Cells.Add(new Cell
                 {
-                    Style = "cell-data",
+                    Style = ElemStyle.DataCell,
                     ColSpan = colCount
                 });
             }
@@ -210,7 +210,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         private void AddTotalRow(AggregateFunc aggregateFunc, int dataRowCount, int totalRowIndex)
         {
             // the row
-            Row row = new() { Style = "row-total" };
+            Row row = new() { Style = ElemStyle.TotalRow };
             tableModel.Rows.Add(row);
 
             // row header
@@ -219,7 +219,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 row.Cells.Add(new Cell
                 {
                     Text = GetTotalHeaderText(aggregateFunc),
-                    Style = "cell-total"
+                    Style = ElemStyle.TotalCell
                 });
             }
 
@@ -324,7 +324,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
 
             // the column of row headers
             if (sectionOptions.RowHeadersVisible)
-                tableModel.Columns.Add(new Column { Style = "col-name" });
+                tableModel.Columns.Add(new Column { Style = ElemStyle.NameColumn });
 
             // add the table header
             if (sectionOptions.ColumnHeadersVisible)
@@ -335,7 +335,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             {
                 // A hidden header still leaves the table its columns, which the PDF table needs.
                 foreach (ColumnConfig columnConfig in columnConfigs)
-                    tableModel.Columns.Add(new Column { Style = columnConfig.GetColumnStyle("col-default") });
+                    tableModel.Columns.Add(new Column { Style = columnConfig.GetColumnStyle(ElemStyle.DefaultColumn) });
             }
 
             // calculate the working time period based on the section options

@@ -97,14 +97,14 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             // add columns
             tableModel.Columns.Add(new Column()
             {
-                Style = dataOptions.ShowDatesOnly ? "col-short-time" : "col-long-time"
+                Style = dataOptions.ShowDatesOnly ? ElemStyle.ShortTimeColumn : ElemStyle.LongTimeColumn
             });
 
             // create time cell
             Cell timeCell = new()
             {
                 Text = dataOptions.ShowDatesOnly ? Dictionary.DateCol : Dictionary.DateTimeCol,
-                Style = "cell-col-hdr"
+                Style = ElemStyle.ColumnHeaderCell
             };
 
             // add header cells
@@ -113,8 +113,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             // With column groups the header takes two rows, and the time cell spans both of them.
             if (tableConfig.ColumnGroupsPresent)
             {
-                firstRow = new Row() { Style = "row-header", IsHeader = true };
-                secondRow = new Row() { Style = "row-header", IsHeader = true };
+                firstRow = new Row() { Style = ElemStyle.HeaderRow, IsHeader = true };
+                secondRow = new Row() { Style = ElemStyle.HeaderRow, IsHeader = true };
                 tableModel.Rows.Add(firstRow);
                 tableModel.Rows.Add(secondRow);
                 timeCell.RowSpan = 2;
@@ -123,7 +123,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             }
             else
             {
-                Row row = new() { Style = "row-header", IsHeader = true };
+                Row row = new() { Style = ElemStyle.HeaderRow, IsHeader = true };
                 tableModel.Rows.Add(row);
                 row.Cells.Add(timeCell);
                 AddHeaderColumns(tableModel, row, columnConfigs);
@@ -139,7 +139,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             // add data row
             Row row = new()
             {
-                Style = tableConfig.RowStyle.FirstNonEmpty("row-default")
+                Style = tableConfig.RowStyle.FirstNonEmpty(ElemStyle.DefaultRow)
             };
 
             // The row is added before its cells are filled. Formula cells may depend on the row's
@@ -153,13 +153,13 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             {
                 Text = dataOptions.ShowDatesOnly ? 
                     timestamp.ToLocalizedDateString(Culture) : timestamp.ToLocalizedString(Culture),
-                Style = "cell-row-hdr"
+                Style = ElemStyle.RowHeaderCell
             }); ;
 
             // add data cells
             foreach (ColumnConfig columnConfig in columnConfigs)
             {
-                Cell cell = new() { Style = columnConfig.GetCellStyle("cell-data") };
+                Cell cell = new() { Style = columnConfig.GetCellStyle(ElemStyle.DataCell) };
                 SetCellData(cell, columnConfig, position);
                 row.Cells.Add(cell);
             }
@@ -174,14 +174,14 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         private void AddTotalRow(AggregateFunc aggregateFunc, int dataRowCount, int totalRowIndex)
         {
             // add total row
-            Row row = new() { Style = "row-total" };
+            Row row = new() { Style = ElemStyle.TotalRow };
             tableModel.Rows.Add(row);
 
             // add header
             row.Cells.Add(new Cell()
             {
                 Text = GetTotalHeaderText(aggregateFunc),
-                Style = "cell-total"
+                Style = ElemStyle.TotalCell
             });
 
             // add total cells

@@ -77,20 +77,20 @@ public class TimeTimeSectionBuilder : SectionBuilder
     /// </summary>
     private void AddTableHeader()
     {
-        Row headerRow = new() { Style = "row-header", IsHeader = true };
+        Row headerRow = new() { Style = ElemStyle.HeaderRow, IsHeader = true };
         tableModel.Rows.Add(headerRow);
-        tableModel.Columns.Add(new Column { Style = showDatesOnly ? "col-short-time" : "col-long-time" });
+        tableModel.Columns.Add(new Column { Style = showDatesOnly ? ElemStyle.ShortTimeColumn : ElemStyle.LongTimeColumn });
 
         List<Cell> headerCells = headerRow.Cells;
         headerCells.Add(new Cell
         {
             Text = showDatesOnly ? Dictionary.DateCol : Dictionary.DateTimeCol,
-            Style = "cell-col-hdr"
+            Style = ElemStyle.ColumnHeaderCell
         });
 
         TimeSpan rowStep = BuilderUtils.ToTimeSpan(dataOptions.RowStep);
         TimeSpan timeSpan = TimeSpan.Zero;
-        string columnStyle = ScadaUtils.FirstNonEmpty(tableConfig.ColumnStyle, "col-default");
+        string columnStyle = ScadaUtils.FirstNonEmpty(tableConfig.ColumnStyle, ElemStyle.DefaultColumn);
 
         // The column count is the number of column steps that start within one row step, rounded
         // up. Example: a 1-day row and an 8-hour column give 3 columns; a 1-hour row and a
@@ -99,7 +99,7 @@ public class TimeTimeSectionBuilder : SectionBuilder
         while (timeSpan < rowStep)
         {
             tableModel.Columns.Add(new Column { Style = columnStyle });
-            headerRow.Cells.Add(new Cell { Text = GetColumnHeaderText(timeSpan), Style = "cell-col-hdr" });
+            headerRow.Cells.Add(new Cell { Text = GetColumnHeaderText(timeSpan), Style = ElemStyle.ColumnHeaderCell });
             timeSpan = timeSpan.Add(dataOptions.ColumnStep);
             columnTotals.Add(new TotalData());
         }
@@ -111,8 +111,8 @@ public class TimeTimeSectionBuilder : SectionBuilder
             // same way, so the cells line up with these headers.
             if (tableConfig.Aggregate.GetOption(aggregateFunc))
             {
-                tableModel.Columns.Add(new Column { Style = "col-total" });
-                headerRow.Cells.Add(new Cell { Text = GetTotalHeaderText(aggregateFunc), Style = "cell-col-hdr" });
+                tableModel.Columns.Add(new Column { Style = ElemStyle.TotalColumn });
+                headerRow.Cells.Add(new Cell { Text = GetTotalHeaderText(aggregateFunc), Style = ElemStyle.ColumnHeaderCell });
             }
         }
     }
@@ -125,7 +125,7 @@ public class TimeTimeSectionBuilder : SectionBuilder
         // create and add a row
         Row row = new()
         {
-            Style = ScadaUtils.FirstNonEmpty(tableConfig.RowStyle, "row-default")
+            Style = ScadaUtils.FirstNonEmpty(tableConfig.RowStyle, ElemStyle.DefaultRow)
         };
 
         tableModel.Rows.Add(row);
@@ -137,10 +137,10 @@ public class TimeTimeSectionBuilder : SectionBuilder
             Text = showDatesOnly
                 ? localRowStartTime.ToLocalizedDateString(Culture)
                 : localRowStartTime.ToLocalizedString(Culture),
-            Style = "cell-row-hdr"
+            Style = ElemStyle.RowHeaderCell
         });
 
-        string cellStyle = ScadaUtils.FirstNonEmpty(tableConfig.CellStyle, "cell-data");
+        string cellStyle = ScadaUtils.FirstNonEmpty(tableConfig.CellStyle, ElemStyle.DataCell);
         bool diffNext = tableConfig.CalcType == CalcType.DiffNext;
 
         // create data cells
@@ -183,7 +183,7 @@ public class TimeTimeSectionBuilder : SectionBuilder
         {
             if (tableConfig.Aggregate.GetOption(aggregateFunc))
             {
-                Cell cell = new() { Style = "cell-total" };
+                Cell cell = new() { Style = ElemStyle.TotalCell };
                 row.Cells.Add(cell);
                 SetCellData(cell, rowTotal.GetTotal(aggregateFunc), channel);
                 // Offsets are relative to this cell. The earlier total cells sit between the data
@@ -200,14 +200,14 @@ public class TimeTimeSectionBuilder : SectionBuilder
     /// </summary>
     private void AddTotalRow(AggregateFunc aggregateFunc, int dataRowCount, int totalRowIndex)
     {
-        Row row = new() { Style = "row-total" };
+        Row row = new() { Style = ElemStyle.TotalRow };
         tableModel.Rows.Add(row);
 
-        row.Cells.Add(new Cell { Text = GetTotalHeaderText(aggregateFunc), Style = "cell-total" });
+        row.Cells.Add(new Cell { Text = GetTotalHeaderText(aggregateFunc), Style = ElemStyle.TotalCell });
 
         for (int i = 0; i < columnTotals.Count; i++)
         {
-            Cell cell = new() { Style = "cell-total" };
+            Cell cell = new() { Style = ElemStyle.TotalCell };
             row.Cells.Add(cell);
             SetCellData(cell, columnTotals[i].GetTotal(aggregateFunc), channel);
             // Same scheme vertically. Example: 30 data rows, third total row (index 2): from -32
@@ -219,7 +219,7 @@ public class TimeTimeSectionBuilder : SectionBuilder
         foreach (AggregateFunc af in Enum.GetValues<AggregateFunc>())
         {
             if (tableConfig.Aggregate.GetOption(af))
-                row.Cells.Add(new Cell { Style = "cell-total" });
+                row.Cells.Add(new Cell { Style = ElemStyle.TotalCell });
         }
     }
 

@@ -152,14 +152,14 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                     {
                         foreach (ColumnConfig columnConfig in groupConfig.Columns)
                         {
-                            table.Columns.Add(new Column() { Style = columnConfig.GetColumnStyle("col-default") });
+                            table.Columns.Add(new Column() { Style = columnConfig.GetColumnStyle(ElemStyle.DefaultColumn) });
 
                             headerRow1.Cells.Add(new Cell() 
                             { 
                                 Text = CalculateVars(columnConfig.Name, columnConfig), 
                                 RowSpan = 2, 
                                 Index = colIdx, 
-                                Style = "cell-col-hdr"
+                                Style = ElemStyle.ColumnHeaderCell
                             });
 
                             colIdx++;
@@ -172,18 +172,18 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                             Text = CalculateVars(groupConfig.Name, groupConfig), 
                             ColSpan = groupConfig.Columns.Count, 
                             Index = colIdx, 
-                            Style = "cell-col-hdr" 
+                            Style = ElemStyle.ColumnHeaderCell 
                         });
 
                         foreach (ColumnConfig columnConfig in groupConfig.Columns)
                         {
-                            table.Columns.Add(new Column() { Style = columnConfig.GetColumnStyle("col-default") });
+                            table.Columns.Add(new Column() { Style = columnConfig.GetColumnStyle(ElemStyle.DefaultColumn) });
 
                             headerRow2.Cells.Add(new Cell() 
                             { 
                                 Text = CalculateVars(columnConfig.Name, columnConfig), 
                                 Index = colIdx, 
-                                Style = "cell-col-hdr"
+                                Style = ElemStyle.ColumnHeaderCell
                             });
 
                             colIdx++;
@@ -200,12 +200,12 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         {
             foreach (ColumnConfig columnConfig in columnConfigs)
             {
-                table.Columns.Add(new Column() { Style = columnConfig.GetColumnStyle("col-default") });
+                table.Columns.Add(new Column() { Style = columnConfig.GetColumnStyle(ElemStyle.DefaultColumn) });
 
                 headerRow.Cells.Add(new Cell() 
                 { 
                     Text = CalculateVars(columnConfig.Name, columnConfig),
-                    Style = "cell-col-hdr"
+                    Style = ElemStyle.ColumnHeaderCell
                 });
             }
         }
@@ -222,7 +222,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
             {
                 ColumnConfig columnConfig = columnConfigs[i];
                 AggregateOptions columnAggregate = columnAggregates[i];
-                Cell cell = new Cell() { Style = "cell-total" };
+                Cell cell = new Cell() { Style = ElemStyle.TotalCell };
                 totalRow.Cells.Add(cell);
 
                 if (columnAggregate.GetOption(aggregateFunc) && 
@@ -249,8 +249,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         {
             if (!string.IsNullOrEmpty(s) && elementConfig.Tag is ElementTag elemTag)
             {
-                return s.Replace("{CnlNum}", elemTag.Channel.CnlNum.ToString())
-                    .Replace("{CnlName}", elemTag.Channel.Name);
+                return s.Replace(KnownVars.CnlNum, elemTag.Channel.CnlNum.ToString())
+                    .Replace(KnownVars.CnlName, elemTag.Channel.Name);
             }
 
             return s;

@@ -100,8 +100,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
             if (!string.IsNullOrEmpty(heading))
             {
                 currentCell.Value = heading;
-                styleManager.SetStyle(currentCell.WorksheetRow(), "row-heading");
-                styleManager.SetStyle(currentCell, "cell-heading");
+                styleManager.SetStyle(currentCell.WorksheetRow(), ElemStyle.HeadingRow);
+                styleManager.SetStyle(currentCell, ElemStyle.HeadingCell);
                 currentCell = currentCell.CellBelow();
             }
 
@@ -112,8 +112,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
                 foreach (string line in info.Split(Environment.NewLine))
                 {
                     currentCell.Value = line;
-                    styleManager.SetStyle(currentCell.WorksheetRow(), "row-info");
-                    styleManager.SetStyle(currentCell, "cell-info");
+                    styleManager.SetStyle(currentCell.WorksheetRow(), ElemStyle.InfoRow);
+                    styleManager.SetStyle(currentCell, ElemStyle.InfoCell);
                     currentCell = currentCell.CellBelow();
                 }
             }
@@ -138,8 +138,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
         private void AppendSubheading(ref IXLCell currentCell, string subheading)
         {
             currentCell.Value = subheading;
-            styleManager.SetStyle(currentCell.WorksheetRow(), "row-subheading");
-            styleManager.SetStyle(currentCell, "cell-subheading");
+            styleManager.SetStyle(currentCell.WorksheetRow(), ElemStyle.SubheadingRow);
+            styleManager.SetStyle(currentCell, ElemStyle.SubheadingCell);
             currentCell = currentCell.CellBelow();
         }
 

@@ -86,13 +86,13 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
             if (!string.IsNullOrEmpty(heading))
             {
                 Paragraph paragraph = migraSection.AddParagraph(heading);
-                styleManager.SetStyle(paragraph, "row-heading");
+                styleManager.SetStyle(paragraph, ElemStyle.HeadingRow);
             }
 
             if (!string.IsNullOrEmpty(info))
             {
                 Paragraph paragraph = migraSection.AddParagraph(info);
-                styleManager.SetStyle(paragraph, "row-info");
+                styleManager.SetStyle(paragraph, ElemStyle.InfoRow);
             }
         }
 
@@ -115,7 +115,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.Renderers
         private void AppendSubheading(MigraDocCore.DocumentObjectModel.Section migraSection, string subheading)
         {
             Paragraph paragraph = migraSection.AddParagraph(subheading);
-            styleManager.SetStyle(paragraph, "row-subheading");
+            styleManager.SetStyle(paragraph, ElemStyle.SubheadingRow);
         }
 
         private void AppendTable(MigraDocCore.DocumentObjectModel.Section migraSection, Model.Table tableModel)
