@@ -154,7 +154,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 Text = dataOptions.ShowDatesOnly ? 
                     timestamp.ToLocalizedDateString(Culture) : timestamp.ToLocalizedString(Culture),
                 Style = ElemStyle.RowHeaderCell
-            }); ;
+            });
 
             // add data cells
             foreach (ColumnConfig columnConfig in columnConfigs)
@@ -202,12 +202,12 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 case CalcType.Val:
                 case CalcType.Diff:
                 case CalcType.DiffNext:
-                    int archiveBitNumber = elementTag.TrendIndex;
+                    int trendIndex = elementTag.TrendIndex;
                     CnlData cnlData = CnlData.Empty;
 
                     // Row and column indexes below 0 mean "no data", so the cell keeps
                     // CnlData.Empty instead of reading the trend.
-                    if (archiveBitNumber >= 0 && position.CurIndex >= 0)
+                    if (trendIndex >= 0 && position.CurIndex >= 0)
                     {
                         // Diff looks back: the value at this row minus the value at the previous
                         // position. It stays empty on the first row, where PrevIndex is -1.
@@ -216,8 +216,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                         {
                             if (position.PrevIndex >= 0)
                             {
-                                CnlData prevData = trendBundle.Trends[archiveBitNumber][position.PrevIndex];
-                                CnlData curData = trendBundle.Trends[archiveBitNumber][position.CurIndex];
+                                CnlData prevData = trendBundle.Trends[trendIndex][position.PrevIndex];
+                                CnlData curData = trendBundle.Trends[trendIndex][position.CurIndex];
 
                                 if (prevData.IsDefined && curData.IsDefined)
                                     cnlData = new CnlData(curData.Val - prevData.Val);
@@ -230,8 +230,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                             // The last row has NextIndex -1, so its cell stays empty.
                             if (position.NextIndex >= 0)
                             {
-                                CnlData nextData = trendBundle.Trends[archiveBitNumber][position.NextIndex];
-                                CnlData curData = trendBundle.Trends[archiveBitNumber][position.CurIndex];
+                                CnlData nextData = trendBundle.Trends[trendIndex][position.NextIndex];
+                                CnlData curData = trendBundle.Trends[trendIndex][position.CurIndex];
 
                                 if (nextData.IsDefined && curData.IsDefined)
                                     cnlData = new CnlData(nextData.Val - curData.Val);
@@ -239,7 +239,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                         }
                         else
                         {
-                            cnlData = trendBundle.Trends[archiveBitNumber][position.CurIndex];
+                            cnlData = trendBundle.Trends[trendIndex][position.CurIndex];
                         }
                     }
 
@@ -551,7 +551,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         /// </summary>
         public Section Build(TimeDataSectionConfig sectionConfig)
         {
-            ArgumentNullException.ThrowIfNull(sectionConfig, "sectionConfig");
+            ArgumentNullException.ThrowIfNull(sectionConfig, nameof(sectionConfig));
             Section section = new(sectionConfig);
 
             // initialize fields
@@ -565,8 +565,8 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 // The element tags must be set up before FillTrendIndexes and before any row is
                 // built. SetCellData casts columnConfig.Tag to ElementTag.
                 InitElementTags(sectionConfig.Table.EnumerateChildren());
-                int[] archiveBitNumbers = ExtractChannelNumbers(columnConfigs);
-                FillTrendIndexes(columnConfigs, archiveBitNumbers);
+                int[] cnlNums = ExtractChannelNumbers(columnConfigs);
+                FillTrendIndexes(columnConfigs, cnlNums);
 
                 // build table model
                 tableModel = section.Table;
@@ -577,7 +577,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 // Trends are requested only for the channels collected from the columns.
                 // ElementTag.TrendIndex indexes into this bundle.
                 trendBundle = ReportContext.ScadaClient.GetTrends(BuilderContext.Archive.Bit, workingPeriod, 
-                     archiveBitNumbers);
+                     cnlNums);
                 MoveNextDelegate moveNext = GetMoveNextFunc(dataOptions);
                 Position prevPos = null; // previous position
                 int dataRowCount = 0; // the number of data rows in the table
