@@ -1,7 +1,7 @@
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Config
 {
     /// <summary>
-    /// Data-Data repor section configuration.
+    /// Data-Data report section configuration.
     /// <para>Конфигурация секции отчёта Данные-Данные.</para>
     /// </summary>
     public class DataDataSectionConfig : SectionConfig

@@ -3,7 +3,7 @@ using System.Xml;
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Config
 {
     /// <summary>
-    /// Data-Data repor section options.
+    /// Data-Data report section options.
     /// <para>Опции секции отчёта Данные-Данные.</para>
     /// </summary>
     public class DataDataSectionOptions : SectionOptions

@@ -1,4 +1,3 @@
-using System.Linq.Expressions;
 using System.Xml;
 
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Config

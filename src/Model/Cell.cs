@@ -1,6 +1,3 @@
-using System;
-using System.Runtime.CompilerServices;
-
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Model;
 
 /// <summary>

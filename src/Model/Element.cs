@@ -1,5 +1,3 @@
-using System.Runtime.CompilerServices;
-
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.Model;
 
 /// <summary>

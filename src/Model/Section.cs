@@ -39,8 +39,8 @@ public class Section
 
         // Only a table root element changes the border; any other root keeps the default border,
         // which is on.
-        if (sectionConfig.RootElement is TableConfig tableOptions)
-            Table.Border = tableOptions.Border;
+        if (sectionConfig.RootElement is TableConfig tableConfig)
+            Table.Border = tableConfig.Border;
     }
     
     

@@ -37,7 +37,7 @@ public class BuilderContext
     /// </summary>
     public List<Cnl> Channels { get; init; }
     /// <summary>
-    /// The dictionary with custom arguments.
+    /// The localized phrase dictionary.
     /// </summary>
     public object Dictionary { get; init; }
 }

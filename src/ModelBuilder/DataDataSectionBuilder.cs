@@ -105,7 +105,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
                 rowGroup.Cells.Add(new Cell
                 {
                     Text = CalculateVars(rowGroupConfig.Name, rowGroupConfig),
-                    ColSpan = columnConfigs.Length + (sectionOptions.RowHeadersVisible == true ? 1 : 0),
+                    ColSpan = columnConfigs.Length + (sectionOptions.RowHeadersVisible ? 1 : 0),
                     Style = ElemStyle.GroupCell
                 });
             }

@@ -82,7 +82,7 @@ namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
         /// <summary>
         /// Gets the report information.
         /// </summary>
-        private string GetInfo(Data.Entities.Archive archive, List<Cnl> channels)
+        private string GetInfo(Archive archive, List<Cnl> channels)
         {
             var sbInfo = new StringBuilder();
 
