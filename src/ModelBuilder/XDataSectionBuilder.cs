@@ -6,13 +6,14 @@ using Scada.Web.Plugins.PlgElasticReport.Builder.Model;
 namespace Scada.Web.Plugins.PlgElasticReport.Builder.ModelBuilder
 {
     /// <summary>
-    /// Отчёт о данных, в котором данные отображаются по элементам.
+    /// Builds sections whose table cells map to measurement channels; each element config gets
+    /// an ElementTag that carries its resolved channel, running totals and trend index.
+    /// <para>Отчёт о данных, в котором данные отображаются по элементам.</para>
     /// </summary>
     public abstract class XDataSectionBuilder : SectionBuilder
     {
         /// <summary>
-        /// Builds sections whose table cells map to measurement channels; each element config gets
-        /// an ElementTag that carries its resolved channel, running totals and trend index.
+        /// Initializes a new instance of the class.
         /// </summary>
         public XDataSectionBuilder(BuilderContext builderContext)
             : base(builderContext)
